@@ -6,7 +6,7 @@ namespace PDFConverterWrapper
 {
     public class PDFConverter : IDisposable
     {
-        public readonly c _pdf;
+        public readonly c _pdf = new c();
 
         public unsafe int LicenseKey
         {

@@ -109,7 +109,7 @@ namespace LanbeNor
       GC.SuppressFinalize(this);
     }
 
-    private readonly c _document;
+    private readonly c _document = new c();
 
     private string _key;
   }

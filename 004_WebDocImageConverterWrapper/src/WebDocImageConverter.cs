@@ -27,8 +27,8 @@ namespace WebDocImageConverterWrapper
         }
 
         /// <summary>
-        /// This and the following PDF settings are only stored in fields of this class. Nothing
-        /// shown here passes them to the native engine.
+        /// This and the following PDF settings are stored in fields of this class. GetTotalPages and
+        /// ConvertToImage pass the page range, scale and password to the native engine.
         /// </summary>
         public int PDFStartPage
         {
@@ -185,6 +185,31 @@ namespace WebDocImageConverterWrapper
         {
             NativeMethods.ClearAllImage(_image.Pointer);
         }
+        public int GetTotalPages(string strInputFile)
+        {
+            return NativeMethods.GetTotalPages(strInputFile, _strPDFPassword);
+        }
+
+        /// <summary>
+        /// Writes page iPage (from 1) fitted into iWidth x iHeight, proportions kept.
+        /// </summary>
+        public bool ConvertToImage(string strInputFile, string strOutputFile, int iWidth, int iHeight, int iPage)
+        {
+            return NativeMethods.ConvertToImage(strInputFile, strOutputFile, iWidth, iHeight, iPage, iPage, 0, _strPDFPassword);
+        }
+
+        /// <summary>
+        /// Writes page iPage at PDFScale (1 when 0), or pages PDFStartPage..PDFEndPage when PDFStartPage
+        /// is set, as one image from top to bottom.
+        /// </summary>
+        public bool ConvertToImage(string strInputFile, string strOutputFile, int iPage)
+        {
+            int iStartPage = _iPDFStartPage > 0 ? _iPDFStartPage : iPage;
+            int iEndPage = _iPDFStartPage > 0 ? Math.Max(_iPDFEndPage, iStartPage) : iPage;
+            return NativeMethods.ConvertToImage(strInputFile, strOutputFile, 0, 0, iStartPage, iEndPage,
+                                                _iPDFScale > 0 ? _iPDFScale : 1, _strPDFPassword);
+        }
+
         private bool _bPDFEnableZipCompression;
         private double _iPDFScale;
         private int _iPDFStartPage;

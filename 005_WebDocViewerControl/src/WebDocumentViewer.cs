@@ -7,6 +7,8 @@ using System.Web.UI.WebControls;
 using System.IO;
 using WebDocImageConverterWrapper;
 
+[assembly: WebResource("WebDocViewerControl.MyResources.demo.htm", "text/html")]
+
 namespace WebDocViewerControl
 {
     [ToolboxData("<{0}:WebDocumentViewer runat=server></{0}:WebDocumentViewer>")]
