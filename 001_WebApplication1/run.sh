@@ -33,4 +33,4 @@ CONF
 fastcgi-mono-server4 /applications=/:. /socket=unix /filename=$RUN/fastcgi.sock &
 nginx -c "$RUN/nginx.conf" -e "$RUN/error.log" &
 trap 'exit 0' TERM INT
-wait
+wait -n
