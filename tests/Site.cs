@@ -49,14 +49,16 @@ namespace Tests
             return await (await Http.PostAsync(strPath, content)).Content.ReadAsStringAsync();
         }
 
-        // Uploads the test PDF under a new guid as the viewer page does, and returns the guid.
-        public async Task<string> Upload(string strFileName)
+        // Uploads a test PDF (doc.pdf unless named) under a new guid as the viewer page does, with
+        // this site's client unless another user's is given, and returns the guid.
+        public async Task<string> Upload(string strFileName, string strPdf = null, HttpClient user = null)
         {
             string strGuid = Guid.NewGuid().ToString();
             MultipartFormDataContent form = new MultipartFormDataContent();
             form.Add(new StringContent(strGuid), "extraParam");
-            form.Add(new ByteArrayContent(File.ReadAllBytes(TestPdf.Doc)), "file", strFileName);
-            if (await Post("WebDocViewerHttpHandlerUpload.axd", form) != "File Uploaded Successfully!")
+            form.Add(new ByteArrayContent(File.ReadAllBytes(strPdf ?? TestPdf.Doc)), "file", strFileName);
+            HttpResponseMessage response = await (user ?? Http).PostAsync("WebDocViewerHttpHandlerUpload.axd", form);
+            if (await response.Content.ReadAsStringAsync() != "File Uploaded Successfully!")
             {
                 throw new InvalidOperationException("upload failed");
             }

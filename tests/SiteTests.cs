@@ -88,16 +88,25 @@ namespace Tests
             try
             {
                 string strGuid = await _site.Upload("doc.pdf");
+                using (HttpClient other = new HttpClient { BaseAddress = _site.Http.BaseAddress })
+                {
+                    string strOther = await _site.Upload("doc.pdf", null, other);
+                    Assert.Equal("False " + strOther, await other.GetStringAsync("calls.aspx?guid=&file=doc.pdf"));
+                }
                 Assert.Equal("False " + strGuid, await _site.Http.GetStringAsync("calls.aspx?guid=&file=doc.pdf"));
                 Assert.Equal("False " + strGuid, await _site.Http.GetStringAsync("calls.aspx?guid=" + strGuid + "&file=none.pdf"));
                 Assert.Equal("True " + strGuid, await _site.Http.GetStringAsync("calls.aspx?guid=" + strGuid + "&file=doc.pdf"));
                 Assert.Equal(new Size(260, 390), SizeOf("bigimage/" + strGuid + "/1.jpg"));
+                string strEncrypted = await _site.Upload("enc.pdf", TestPdf.Encrypted);
+                Assert.Equal("False " + strEncrypted, await _site.Http.GetStringAsync("calls.aspx?guid=" + strEncrypted + "&file=enc.pdf"));
 
                 await _site.Http.GetStringAsync("calls.aspx?clear=1");
                 foreach (string strFolder in new[] { "uploads", "smallimage", "bigimage", "rotatedimage" })
                 {
                     Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(Site.Root, strFolder)));
+                    Directory.Delete(Path.Combine(Site.Root, strFolder));
                 }
+                await _site.Http.GetStringAsync("calls.aspx?clear=1");
             }
             finally
             {

@@ -7,7 +7,7 @@ using WebDocImageConverterWrapper;
 namespace WebDocViewerControl
 {
     //Httphandle to Convert Document to Image (*.PDF--> *.jpg)
-    public class WebDocViewerHttpHandlerConvertImage : IHttpHandler
+    public class WebDocViewerHttpHandlerConvertImage : IHttpHandler, System.Web.SessionState.IRequiresSessionState
     {
         public Boolean IsReusable
         {

@@ -7,7 +7,7 @@ using WebDocImageConverterWrapper;
 namespace WebDocViewerControl
 {
     //Httphandle to Export Page and save as a single Image
-    public class WebDocViewerHttpHandlerExportImage : IHttpHandler
+    public class WebDocViewerHttpHandlerExportImage : IHttpHandler, System.Web.SessionState.IRequiresSessionState
     {
         public Boolean IsReusable
         {

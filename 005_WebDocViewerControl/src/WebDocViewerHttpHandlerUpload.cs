@@ -6,7 +6,7 @@ using WebDocImageConverterWrapper;
 
 namespace WebDocViewerControl
 {
-    public class WebDocViewerHttpHandlerUpload : IHttpHandler
+    public class WebDocViewerHttpHandlerUpload : IHttpHandler, System.Web.SessionState.IRequiresSessionState
     {
         public Boolean IsReusable
         {

@@ -21,8 +21,6 @@ namespace WebDocViewerControl
         [Bindable(true)]
         static string c_filename = "";
 
-        static string _currentguid = "";
-
         [Category("The border width of Right Panel")]
         [Description("The border width of Right Panel")]
         public string RightPanelBorderWidth { get; set; }
@@ -149,7 +147,7 @@ namespace WebDocViewerControl
             string strBigImgDir = HttpContext.Current.Server.MapPath("~/bigimage/");
             string strRotImgDir = HttpContext.Current.Server.MapPath("~/rotatedimage/");
 
-            DirectoryInfo imgDir = new DirectoryInfo(physicalDirPath);
+            DirectoryInfo imgDir = Directory.CreateDirectory(physicalDirPath);
 
             //delete Uploaded File(s)
             foreach (FileInfo file in imgDir.GetFiles())
@@ -162,7 +160,7 @@ namespace WebDocViewerControl
             }
 
             //delete small image file(s)
-            imgDir = new DirectoryInfo(strSmallImgDir);
+            imgDir = Directory.CreateDirectory(strSmallImgDir);
             foreach (FileInfo file in imgDir.GetFiles())
             {
                 file.Delete();
@@ -173,7 +171,7 @@ namespace WebDocViewerControl
             }
 
             //delete big image files
-            imgDir = new DirectoryInfo(strBigImgDir);
+            imgDir = Directory.CreateDirectory(strBigImgDir);
             foreach (FileInfo file in imgDir.GetFiles())
             {
                 file.Delete();
@@ -184,7 +182,7 @@ namespace WebDocViewerControl
             }
 
             //delete rotated image files
-            imgDir = new DirectoryInfo(strRotImgDir);
+            imgDir = Directory.CreateDirectory(strRotImgDir);
             foreach (FileInfo file in imgDir.GetFiles())
             {
                 file.Delete();
@@ -198,7 +196,7 @@ namespace WebDocViewerControl
 
         public string GetCurrentGUID()
         {
-            return _currentguid;
+            return HttpContext.Current.Session["CurrentGuid"] as string ?? "";
         }
 
         public Boolean LoadImage(string strGuid, string strFileName)
@@ -224,20 +222,19 @@ namespace WebDocViewerControl
                 return false;
             }
 
-            ConvertImageFile(strFileName,
-                             "JPEG",
-                             0,
-                             0,
-                             1.3,
-                             0,
-                             0,
-                             strGuid);
-            return true;
+            return ConvertImageFile(strFileName,
+                                    "JPEG",
+                                    0,
+                                    0,
+                                    1.3,
+                                    0,
+                                    0,
+                                    strGuid) == "Convert Completed";
         }
 
         public static void SetCurrentGuid(string strGUID)
         {
-            _currentguid = strGUID;
+            HttpContext.Current.Session["CurrentGuid"] = strGUID;
         }
 
         public static string ConvertImageFile(string strInputFile, string strOutputType,
@@ -291,7 +288,7 @@ namespace WebDocViewerControl
             int iPagesTotal = 0;
             iPagesTotal = WebDocConverterWrapper.GetTotalPages(strInputImg);
 
-            bool retbool = true;
+            bool retbool = iPagesTotal > 0;
             for (int i = 1; i <= iPagesTotal; i++)
             {
                 //Convert PDF to Images and resize for thumbnail 
@@ -302,8 +299,12 @@ namespace WebDocViewerControl
                 WebDocConverterWrapper.PDFEndPage = i;
                 WebDocConverterWrapper.PDFScale = iPDFScale;
 
-                retbool = WebDocConverterWrapper.ConvertToImage(strInputImg, strThumbNailOutputImg, 390, 518, i);
-                retbool = WebDocConverterWrapper.ConvertToImage(strInputImg, strOutputImgBig, i);
+                retbool &= WebDocConverterWrapper.ConvertToImage(strInputImg, strThumbNailOutputImg, 390, 518, i);
+                if (!WebDocConverterWrapper.ConvertToImage(strInputImg, strOutputImgBig, i))
+                {
+                    retbool = false;
+                    continue;
+                }
 
                 //rotate image
                 System.Drawing.Image im = System.Drawing.Image.FromFile(strOutputImgBig);
