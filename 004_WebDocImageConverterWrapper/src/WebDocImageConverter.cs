@@ -185,6 +185,7 @@ namespace WebDocImageConverterWrapper
         {
             NativeMethods.ClearAllImage(_image.Pointer);
         }
+
         public int GetTotalPages(string strInputFile)
         {
             return NativeMethods.GetTotalPages(strInputFile, _strPDFPassword);
