@@ -27,10 +27,10 @@ namespace PDFConverterWrapper
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool t)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            // The native engine is released only when t is true, which Dispose() always passes.
-            if (t) {
+            // The native engine is released only when disposing is true, which Dispose() always passes.
+            if (disposing) {
                 ((IDisposable)_pdf).Dispose();
             }
         }

@@ -86,10 +86,10 @@ namespace LanbeNor
     }
 
     [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool r)
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
       // Only a call with true releases anything; with false this method does nothing.
-      if (r)
+      if (disposing)
       {
         // The finally block disposes _document even when ReleaseManaged throws.
         try
