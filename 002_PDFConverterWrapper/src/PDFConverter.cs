@@ -31,7 +31,7 @@ namespace PDFConverterWrapper
         {
             // The native engine is released only when disposing is true, which Dispose() always passes.
             if (disposing) {
-                ((IDisposable)_pdf).Dispose();
+                _pdf.Dispose();
             }
         }
 

@@ -98,7 +98,7 @@ namespace LanbeNor
         }
         finally
         {
-          ((IDisposable)_document).Dispose();
+          _document.Dispose();
         }
       }
     }
