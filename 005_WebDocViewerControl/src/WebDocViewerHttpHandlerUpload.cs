@@ -15,9 +15,9 @@ namespace WebDocViewerControl
 
         public void ProcessRequest(HttpContext context)
         {
-            var extraParam = HttpContext.Current.Request.Params["extraParam"];
+            var strGuid = HttpContext.Current.Request.Params["extraParam"];
             string uploadsDir = HttpContext.Current.Server.MapPath("~/uploads/");
-            string physicalDir = HttpContext.Current.Server.MapPath("~/uploads/" + extraParam);
+            string physicalDir = HttpContext.Current.Server.MapPath("~/uploads/" + strGuid);
             if (!IsInsideFolder(physicalDir, uploadsDir))
             {
                 context.Response.StatusCode = 400;
@@ -35,7 +35,7 @@ namespace WebDocViewerControl
                     
                     string fname;
 
-                    fname = context.Server.MapPath("~/uploads/" + extraParam + "//" + strFileName);
+                    fname = context.Server.MapPath("~/uploads/" + strGuid + "//" + strFileName);
                     if (!IsInsideFolder(fname, physicalDir))
                     {
                         continue;
@@ -45,7 +45,7 @@ namespace WebDocViewerControl
             }
             context.Response.ContentType = "text/plain";
             context.Response.Write("File Uploaded Successfully!");
-            WebDocumentViewer.SetCurrentGuid(extraParam);
+            WebDocumentViewer.SetCurrentGuid(strGuid);
         }
 
         private static bool IsInsideFolder(string path, string baseDir)

@@ -375,41 +375,41 @@ namespace WebDocViewerControl
         protected override void RenderContents(HtmlTextWriter output)
         {
             // demo default console page 
-            string mycssurl = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "WebDocViewerControl.MyResources.demo.htm");
+            string strViewerPageUrl = this.Page.ClientScript.GetWebResourceUrl(this.GetType(), "WebDocViewerControl.MyResources.demo.htm");
 
             // add parameter to demo page
-            int iOpenBtn = EnableOpenFileButton ? 1 : 0;
-            string strOpenBtn = "OpenBtn=" + iOpenBtn.ToString();
+            int iEnabled = EnableOpenFileButton ? 1 : 0;
+            string strOpenBtn = "OpenBtn=" + iEnabled.ToString();
 
-            iOpenBtn = EnableZoomButton ? 1 : 0;
-            string strZoomBtn = "ZoomBtn=" + iOpenBtn.ToString();
+            iEnabled = EnableZoomButton ? 1 : 0;
+            string strZoomBtn = "ZoomBtn=" + iEnabled.ToString();
 
-            iOpenBtn = EnableSaveButton ? 1 : 0;
-            string strSaveBtn = "SaveBtn=" + iOpenBtn.ToString();
+            iEnabled = EnableSaveButton ? 1 : 0;
+            string strSaveBtn = "SaveBtn=" + iEnabled.ToString();
 
-            iOpenBtn = EnablePrintButton ? 1 : 0;
-            string strPrintBtn = "PrintBtn=" + iOpenBtn.ToString();
+            iEnabled = EnablePrintButton ? 1 : 0;
+            string strPrintBtn = "PrintBtn=" + iEnabled.ToString();
 
-            iOpenBtn = EnableRotateButton ? 1 : 0;
-            string strRotateBtn = "RotateBtn=" + iOpenBtn.ToString();
+            iEnabled = EnableRotateButton ? 1 : 0;
+            string strRotateBtn = "RotateBtn=" + iEnabled.ToString();
 
-            iOpenBtn = EnableFullScreenButton ? 1 : 0;
-            string strFullSrnBtn = "FullSrnBtn=" + iOpenBtn.ToString();
+            iEnabled = EnableFullScreenButton ? 1 : 0;
+            string strFullSrnBtn = "FullSrnBtn=" + iEnabled.ToString();
 
-            iOpenBtn = EnableDisplayThumbnailList ? 1 : 0;
-            string strDispThumbnailBtn = "DispThumbBtn=" + iOpenBtn.ToString();
+            iEnabled = EnableDisplayThumbnailList ? 1 : 0;
+            string strDispThumbnailBtn = "DispThumbBtn=" + iEnabled.ToString();
 
-            iOpenBtn = EnableShoworiginalSize ? 1 : 0;
-            string strOrigBtn = "OrigBtn=" + iOpenBtn.ToString();
+            iEnabled = EnableShoworiginalSize ? 1 : 0;
+            string strOrigBtn = "OrigBtn=" + iEnabled.ToString();
 
-            iOpenBtn = EnableFitImageButton ? 1 : 0;
-            string strFitBtn = "FitBtn=" + iOpenBtn.ToString();
+            iEnabled = EnableFitImageButton ? 1 : 0;
+            string strFitBtn = "FitBtn=" + iEnabled.ToString();
 
-            iOpenBtn = EnablePanButton ? 1 : 0;
-            string strPanBtn = "PanBtn=" + iOpenBtn.ToString();
+            iEnabled = EnablePanButton ? 1 : 0;
+            string strPanBtn = "PanBtn=" + iEnabled.ToString();
 
-            iOpenBtn = EnableMarqueeButton ? 1 : 0;
-            string strMarqueBtn = "MarqueBtn=" + iOpenBtn.ToString();
+            iEnabled = EnableMarqueeButton ? 1 : 0;
+            string strMarqueBtn = "MarqueBtn=" + iEnabled.ToString();
 
             string strThumbSize = "ThumbSize=" + ThumbnailSize;
             string strLPanelWidth = "LeftPanelWidth=" + LeftPanelWidth;
@@ -423,7 +423,7 @@ namespace WebDocViewerControl
             {
                 strHTML.Append("id=" + ClientID + " ");
             }
-            strHTML.Append("src=" + mycssurl + "?" + strOpenBtn + "&" + strZoomBtn + "&" + strSaveBtn + "&" + strPrintBtn + "&" + strRotateBtn + "&" + strFullSrnBtn + "&" + strDispThumbnailBtn + "&" + strOrigBtn + "&" + strFitBtn + "&" + strPanBtn + "&" + strMarqueBtn + "&" + strThumbSize + "&" + strLPanelWidth + "&" + strThumbSelColor + "&" + strRPanelBgColor + "&" + strRPanelBordWidth + " ");
+            strHTML.Append("src=" + strViewerPageUrl + "?" + strOpenBtn + "&" + strZoomBtn + "&" + strSaveBtn + "&" + strPrintBtn + "&" + strRotateBtn + "&" + strFullSrnBtn + "&" + strDispThumbnailBtn + "&" + strOrigBtn + "&" + strFitBtn + "&" + strPanBtn + "&" + strMarqueBtn + "&" + strThumbSize + "&" + strLPanelWidth + "&" + strThumbSelColor + "&" + strRPanelBgColor + "&" + strRPanelBordWidth + " ");
             strHTML.Append("width=" + Width.ToString() + " ");
             strHTML.Append("height=" + Height.ToString() + ">");
             strHTML.Append("</iframe>");
