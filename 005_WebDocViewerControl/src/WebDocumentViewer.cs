@@ -114,8 +114,6 @@ namespace WebDocViewerControl
 
         public static string GetImageNum(string strGuid)
         {
-            WebDocImageConverter WebDocConverterWrapper = new WebDocImageConverter();
-
             string strSmallImg = HttpContext.Current.Server.MapPath("~/smallimage/" + strGuid + "/");
             string strBigImg = HttpContext.Current.Server.MapPath("~/bigimage/" + strGuid + "/");
 
@@ -285,8 +283,7 @@ namespace WebDocViewerControl
             strInputImg = strOutputImg;
 
             //Get PDF total Pages
-            int iPagesTotal = 0;
-            iPagesTotal = WebDocConverterWrapper.GetTotalPages(strInputImg);
+            int iPagesTotal = WebDocConverterWrapper.GetTotalPages(strInputImg);
 
             bool retbool = iPagesTotal > 0;
             for (int i = 1; i <= iPagesTotal; i++)
@@ -341,11 +338,10 @@ namespace WebDocViewerControl
 
             Directory.CreateDirectory(strOutputFolder);
 
-            bool retbool = true;
             WebDocConverterWrapper.PDFStartPage = iPDFStartPage;
             WebDocConverterWrapper.PDFEndPage = iPDFEndPage;
             WebDocConverterWrapper.PDFScale = iPDFScale;
-            retbool = WebDocConverterWrapper.ConvertToImage(strInputImg, strPDFOutputImg, 1);
+            bool retbool = WebDocConverterWrapper.ConvertToImage(strInputImg, strPDFOutputImg, 1);
 
 
             if (retbool)
