@@ -1,5 +1,6 @@
 // Stand-in helper of the native MuPDF engines, which are not here: runs Debian's mutool
-// (package mupdf-tools) and gives back what it prints. Compiled into 003 and 004.
+// (package mupdf-tools) and gives back what it prints. Compiled into LanbeNor and
+// WebDocImageConverterWrapper.
 using System.Diagnostics;
 using System.Linq;
 

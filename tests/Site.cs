@@ -9,12 +9,12 @@ using System.Threading.Tasks;
 
 namespace Tests
 {
-    // Starts 001_WebApplication1/run.sh on a free 127.0.0.1 port until / answers, and stops it by its
+    // Starts WebApplication1/run.sh on a free 127.0.0.1 port until / answers, and stops it by its
     // process id.
     public class Site : IDisposable
     {
         public static readonly string Root =
-            Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_WebApplication1"));
+            Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../WebApplication1"));
         public readonly HttpClient Http = new HttpClient();
         private readonly Process _run;
 
