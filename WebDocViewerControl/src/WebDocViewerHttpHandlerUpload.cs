@@ -33,9 +33,7 @@ namespace WebDocViewerControl
                     HttpPostedFile file = files[i];
                     string strFileName = Path.GetFileName(file.FileName);
                     
-                    string fname;
-
-                    fname = context.Server.MapPath("~/uploads/" + strGuid + "//" + strFileName);
+                    string fname = context.Server.MapPath("~/uploads/" + strGuid + "//" + strFileName);
                     if (!IsInsideFolder(fname, physicalDir))
                     {
                         continue;
